@@ -1361,7 +1361,7 @@ namespace DrabeRia.Libs
                             Marshal.DestroyStructure( fileItemtrPtr, typeof( FILE_INFORMATION ) );
                             service.FileList.Add( fileItem.FileName, info );
                         }
-                        Marshal.DestroyStructure( itrPtr, typeof( INSTALLED_FILE_LIST ) );
+                        Marshal.DestroyStructure( itrPtr, typeof( SECURITY_FILE_LIST ) );
                         installedFileList.Add( service );
                         if ( fileInfoPrt != IntPtr.Zero )
                             Marshal.FreeCoTaskMem( fileInfoPrt );
@@ -1417,7 +1417,7 @@ namespace DrabeRia.Libs
                             Marshal.DestroyStructure( fileItemtrPtr, typeof( FILE_INFORMATION ) );
                             service.FileList.Add( fileItem.FileName, info );
                         }
-                        Marshal.DestroyStructure( itrPtr, typeof( INSTALLED_FILE_LIST ) );
+                        Marshal.DestroyStructure( itrPtr, typeof( SECURITY_FILE_LIST ) );
                         installedFileList.Add( service );
                         if ( fileInfoPrt != IntPtr.Zero )
                             Marshal.FreeCoTaskMem( fileInfoPrt );

@@ -6,7 +6,6 @@ using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows.Forms;
 using System.Threading.Tasks;
-using GalaSoft.MvvmLight.Ioc;
 
 
 namespace DrabeRia.Libs

@@ -1,5 +1,4 @@
 using DrabeRia.Configuration;
-using DrabeRia.Fix;
 using DrabeRia.JSON;
 using System;
 using System.Diagnostics;
@@ -7,8 +6,6 @@ using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Net;
 using System.Threading.Tasks;
-using DrabeRia.Fix.Logger;
-using DrabeRia.Fix.Exception;
 using DrabeRia.Utils;
 using DrabeRia.Utils.IO;
 using DrabeRia.Utils.Net;

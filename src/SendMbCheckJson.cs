@@ -75,6 +75,7 @@ namespace DrabeRia.Libs
 
                 //send the POST
                 RESTAPI restApi = new RESTAPI(RESTAPI.PostRawDataUrl, HttpVerb.POST);
+                restApi.InitProxyServerSettings();
                 bool result = await restApi.PostMbCheckAsync(jsonString);
 
                 //  if there was a 403 then note that for the current ticket

@@ -1,0 +1,10 @@
+namespace DrabeRia.JSON
+{
+    /// <summary>
+    ///     Whether usage data collection is on.
+    /// </summary>
+    public class DataCollectionSetting
+    {
+        public string State { get; set; }
+    }
+}

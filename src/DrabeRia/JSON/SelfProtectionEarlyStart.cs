@@ -1,0 +1,10 @@
+namespace DrabeRia.JSON
+{
+    /// <summary>
+    ///     Whether self-protection starts early.
+    /// </summary>
+    public class SelfProtectionEarlyStart
+    {
+        public string State { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace DrabeRia.Libs {
+    public enum HttpVerb {
+        GET,
+        POST,
+        PUT,
+        DELETE
+    }
+}

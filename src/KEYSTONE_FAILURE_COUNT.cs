@@ -1,0 +1,5 @@
+namespace DrabeRia.Libs {
+    public struct KEYSTONE_FAILURE_COUNT {
+        public int KeystoneFailureCount;
+    }
+}

@@ -1,0 +1,5 @@
+namespace DrabeRia.Libs {
+    public struct LAST_LICENSING_ERROR {
+        public int LastLicensingError;
+    }
+}

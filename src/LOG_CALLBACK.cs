@@ -1,0 +1,6 @@
+namespace DrabeRia.Libs {
+    using System.Runtime.InteropServices;
+
+    [UnmanagedFunctionPointer(CallingConvention.StdCall)]
+    public delegate void LOG_CALLBACK(ref LOG_PARAMS logArg);
+}

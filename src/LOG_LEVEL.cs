@@ -1,0 +1,10 @@
+namespace DrabeRia.Libs {
+    public enum LOG_LEVEL
+    {
+        INFORMATION,
+
+        WARNING,
+
+        ERROR,
+    }
+}
