@@ -151,7 +151,7 @@ namespace DrabeRia.Libs
             {
                 ProxyServer proxyServer = ConfigData.proxyServer;
                 if (proxyServer.EnableProxy) {
-                    string str = $"https://{proxyServer.Address}:{proxyServer.Port}";
+                    string str = $"http://{proxyServer.Address}:{proxyServer.Port}";
                     WebProxy webProxy = new WebProxy(str, BypassOnLocal: true);
                     webProxy.UseDefaultCredentials = true;
                     if (proxyServer.EnableAuth)
