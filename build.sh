@@ -10,4 +10,5 @@ for name in mbcheck mbclean iphlpapi; do
     fi
 done
 export LD_LIBRARY_PATH="$PWD/stubs/bin${LD_LIBRARY_PATH:+:$LD_LIBRARY_PATH}"
+dotnet build example/DrabeRia.Example.csproj
 dotnet test tests/DrabeRia.Libs.Tests.csproj "$@"
