@@ -375,6 +375,16 @@ static int prune_folders(const char *dir)
     return remain;
 }
 
+/* TRUE when the marker of a pending post-reboot is there. */
+static BOOL pending_marker(const char *root)
+{
+    char *markerPath = beside_root(root, ".pending-reboot");
+    struct stat st;
+    BOOL pending = stat(markerPath, &st) == 0 && S_ISREG(st.st_mode);
+    free(markerPath);
+    return pending;
+}
+
 BOOL PreparePostReboot(void)
 {
     const char *root = product_root();
@@ -401,10 +411,8 @@ BOOL IsPostReboot(void)
 {
     const char *root = product_root();
     if (!root) return FALSE;
-    char *markerPath = beside_root(root, ".pending-reboot");
-    BOOL pending = access(markerPath, F_OK) == 0;
+    BOOL pending = pending_marker(root);
     LOG(NULL, LOG_INFORMATION, "post-reboot work %s", pending ? "pending" : "not pending");
-    free(markerPath);
     return pending;
 }
 
@@ -456,10 +464,7 @@ BOOL ProcessPostRebootAsync(POSTREBOOT_CALLBACK callback)
 {
     const char *root = product_root();
     if (!root || !callback) return FALSE;
-    char *markerPath = beside_root(root, ".pending-reboot");
-    BOOL pending = access(markerPath, F_OK) == 0;
-    free(markerPath);
-    if (!pending) {
+    if (!pending_marker(root)) {
         LOG(NULL, LOG_ERROR, "no post-reboot work is pending in %s", root);
         return FALSE;
     }

@@ -1,0 +1,98 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.NetworkInformation;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Threading.Tasks;
+using Xunit;
+
+namespace DrabeRia.Libs.Tests
+{
+    // The update host does not resolve here; the resolved path is driven through the private callback,
+    // whose GetBestInterfaceEx is the stand-in stubs/iphlpapi.
+    public class NetworkMonitorTests
+    {
+        private const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Static;
+
+        private static void SetPrivate(string field, object value)
+        {
+            typeof(NetworkMonitor).GetField(field, Private).SetValue(null, value);
+        }
+
+        // Whether Mono's NetworkChange still holds one of NetworkMonitor's callbacks (null: Mono's layout is not known).
+        private static bool? Subscribed()
+        {
+            FieldInfo holder = typeof(NetworkChange).GetFields(Private).FirstOrDefault(f => f.FieldType.Name == "INetworkChange");
+            if (holder == null)
+                return null;
+            object change = holder.GetValue(null);
+            return change != null && change.GetType().GetFields(BindingFlags.NonPublic | BindingFlags.Instance)
+                .Select(f => f.GetValue(change) as Delegate).Where(d => d != null)
+                .SelectMany(d => d.GetInvocationList()).Any(d => d.Method.DeclaringType == typeof(NetworkMonitor));
+        }
+
+        [Fact]
+        public async Task UnresolvedHostNotifiesUnavailable()
+        {
+            TaskCompletionSource<bool> notified = new TaskCompletionSource<bool>();
+
+            NetworkMonitor.StartMonitor(s => notified.TrySetResult(s));
+            Task<bool> waiting = NetworkMonitor.WaitForNetworkAvailable();
+
+            Assert.NotEqual(false, Subscribed());
+            Assert.Same(notified.Task, await Task.WhenAny(notified.Task, Task.Delay(TimeSpan.FromSeconds(120))));
+            Assert.False(await notified.Task);
+            Assert.False(NetworkMonitor.IsAvailable);
+            Assert.False(await waiting);
+            NetworkMonitor.IsAvailable = true;
+            Assert.True(await NetworkMonitor.WaitForNetworkAvailable());
+
+            NetworkMonitor.StopMonitor();
+            NetworkMonitor.IsAvailable = false;
+            Assert.NotEqual(true, Subscribed());
+        }
+
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void AddressChangeChecksTheRouteToTheHost(bool routed)
+        {
+            IPAddress address = IPAddress.Parse("198.51.100.7");
+            if (routed)
+            {
+                // An IPv4 address of a working non-loopback interface is routed through that interface.
+                address = NetworkInterface.GetAllNetworkInterfaces()
+                    .Where(n => n.OperationalStatus == OperationalStatus.Up && n.NetworkInterfaceType != NetworkInterfaceType.Loopback
+                        && n.NetworkInterfaceType != NetworkInterfaceType.Tunnel && n.GetIPv4Statistics().BytesReceived > 0 && n.GetIPv4Statistics().BytesSent > 0)
+                    .SelectMany(n => n.GetIPProperties().UnicastAddresses).Select(u => u.Address)
+                    .FirstOrDefault(a => a.AddressFamily == AddressFamily.InterNetwork);
+                if (address == null)
+                    return; // cannot be arranged: no working interface
+            }
+            else if (File.ReadAllLines("/proc/net/route").Skip(1).Any(l => l.Split('\t')[1] == "00000000"))
+            {
+                return; // cannot be arranged: a default route reaches every address
+            }
+            bool? notified = null;
+            SetPrivate("Notifier", new NetworkMonitor.NetworkChangeNotification(s => notified = s));
+            SetPrivate("_preState", !routed);
+            SetPrivate("RemoteAddress", address);
+            NetworkMonitor.disableMsg = false;
+            try
+            {
+                typeof(NetworkMonitor).GetMethod("AddressChangedCallback", Private).Invoke(null, new object[] { null, EventArgs.Empty });
+
+                Assert.Equal(routed, NetworkMonitor.IsAvailable);
+                Assert.Equal(routed, notified);
+            }
+            finally
+            {
+                SetPrivate("Notifier", null);
+                SetPrivate("RemoteAddress", null);
+                NetworkMonitor.IsAvailable = false;
+            }
+        }
+    }
+}
