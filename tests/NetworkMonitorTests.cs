@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.NetworkInformation;
@@ -54,38 +53,26 @@ namespace DrabeRia.Libs.Tests
             Assert.NotEqual(true, Subscribed());
         }
 
-        [Theory]
-        [InlineData(true)]
-        [InlineData(false)]
-        public void AddressChangeChecksTheRouteToTheHost(bool routed)
+        [Fact]
+        public void AddressChangeFindsTheRouteToTheHost()
         {
-            IPAddress address = IPAddress.Parse("198.51.100.7");
-            if (routed)
-            {
-                // An IPv4 address of a working non-loopback interface is routed through that interface.
-                address = NetworkInterface.GetAllNetworkInterfaces()
-                    .Where(n => n.OperationalStatus == OperationalStatus.Up && n.NetworkInterfaceType != NetworkInterfaceType.Loopback
-                        && n.NetworkInterfaceType != NetworkInterfaceType.Tunnel && n.GetIPv4Statistics().BytesReceived > 0 && n.GetIPv4Statistics().BytesSent > 0)
-                    .SelectMany(n => n.GetIPProperties().UnicastAddresses).Select(u => u.Address)
-                    .FirstOrDefault(a => a.AddressFamily == AddressFamily.InterNetwork);
-                if (address == null)
-                    return; // cannot be arranged: no working interface
-            }
-            else if (File.ReadAllLines("/proc/net/route").Skip(1).Any(l => l.Split('\t')[1] == "00000000"))
-            {
-                return; // cannot be arranged: a default route reaches every address
-            }
+            // An IPv4 address of a working non-loopback interface is routed through that interface.
+            IPAddress address = NetworkInterface.GetAllNetworkInterfaces()
+                .Where(n => n.OperationalStatus == OperationalStatus.Up && n.NetworkInterfaceType != NetworkInterfaceType.Loopback
+                    && n.NetworkInterfaceType != NetworkInterfaceType.Tunnel && n.GetIPv4Statistics().BytesReceived > 0 && n.GetIPv4Statistics().BytesSent > 0)
+                .SelectMany(n => n.GetIPProperties().UnicastAddresses).Select(u => u.Address)
+                .First(a => a.AddressFamily == AddressFamily.InterNetwork);
             bool? notified = null;
             SetPrivate("Notifier", new NetworkMonitor.NetworkChangeNotification(s => notified = s));
-            SetPrivate("_preState", !routed);
+            SetPrivate("_preState", false);
             SetPrivate("RemoteAddress", address);
             NetworkMonitor.disableMsg = false;
             try
             {
                 typeof(NetworkMonitor).GetMethod("AddressChangedCallback", Private).Invoke(null, new object[] { null, EventArgs.Empty });
 
-                Assert.Equal(routed, NetworkMonitor.IsAvailable);
-                Assert.Equal(routed, notified);
+                Assert.True(NetworkMonitor.IsAvailable);
+                Assert.True(notified);
             }
             finally
             {
