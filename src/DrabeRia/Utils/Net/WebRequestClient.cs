@@ -117,7 +117,6 @@ namespace DrabeRia.Utils.Net
             byte[] tailBytes = Encoding.UTF8.GetBytes("\r\n--" + boundary + "--\r\n");
             try
             {
-                this.Method = HttpVerb.POST;
                 HttpWebRequest request = this.CreateRequest(this.EndPoint, this.ContentType + "; boundary=" + boundary);
                 request.ContentLength = headBytes.Length + fileReader.Length + tailBytes.Length;
                 request.AllowWriteStreamBuffering = false;
