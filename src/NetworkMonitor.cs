@@ -48,7 +48,7 @@ namespace DrabeRia.Libs
                     AddressChangedCallback;
                 Notifier += NetworkChangeNotify;
                 disableMsg = false;
-                await Task.Factory.StartNew(() => System.Threading.Thread.Sleep(1000));
+                await Task.Factory.StartNew(() => System.Threading.Thread.Sleep(1000)).ConfigureAwait(false);
                 IsAvailable = GetRemoteAddress();
 
                 int numTries = 0;
@@ -85,6 +85,7 @@ namespace DrabeRia.Libs
             {
                 NetworkChange.NetworkAvailabilityChanged -= NetworkAvailabilityChangedCallback;
                 NetworkChange.NetworkAddressChanged -= AddressChangedCallback;
+                Notifier = null;
             }
             PowerStateMon.StopMonitor();
         }

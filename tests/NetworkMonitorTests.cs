@@ -4,6 +4,7 @@ using System.Net;
 using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using System.Reflection;
+using System.Threading;
 using System.Threading.Tasks;
 using Xunit;
 
@@ -37,8 +38,14 @@ namespace DrabeRia.Libs.Tests
         {
             TaskCompletionSource<bool> notified = new TaskCompletionSource<bool>();
 
-            NetworkMonitor.StartMonitor(s => notified.TrySetResult(s));
+            // Started from a UI-like thread: the exclusive scheduler runs one task at a time, and the monitor's await
+            // comes back to it as it would to the UI's context. The retries must not hold it.
+            TaskScheduler ui = new ConcurrentExclusiveSchedulerPair().ExclusiveScheduler;
+            await Task.Factory.StartNew(() => NetworkMonitor.StartMonitor(s => notified.TrySetResult(s)), CancellationToken.None, TaskCreationOptions.None, ui);
             Task<bool> waiting = NetworkMonitor.WaitForNetworkAvailable();
+            await Task.Delay(TimeSpan.FromSeconds(2));
+            Task uiWork = Task.Factory.StartNew(() => { }, CancellationToken.None, TaskCreationOptions.None, ui);
+            Assert.Same(uiWork, await Task.WhenAny(uiWork, Task.Delay(TimeSpan.FromSeconds(5))));
 
             Assert.NotEqual(false, Subscribed());
             Assert.Same(notified.Task, await Task.WhenAny(notified.Task, Task.Delay(TimeSpan.FromSeconds(120))));
