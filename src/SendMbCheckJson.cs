@@ -178,17 +178,16 @@ namespace DrabeRia.Libs
                     rtaskList.Add(Task.Factory.StartNew(() => mbCheck.GetMemoryDumpFileInfo(systemInfo.memoryDumpFileInfo)));
                     rtaskList.Add(Task<bool>.Factory.StartNew(() => mbCheck.GetWFPResults(systemInfo.wfpFilters)));
 
+                    if (cancelSource != null)
+                        Task.WaitAll(rtaskList.ToArray(), cancelSource.Token);
+                    else
+                        Task.WaitAll(rtaskList.ToArray());
                 }
-
-                if (cancelSource != null)
-                    Task.WaitAll(rtaskList.ToArray(), cancelSource.Token);
-                else
-                    Task.WaitAll(rtaskList.ToArray());
 
                 {
                     if (!string.IsNullOrEmpty(systemInfo.updateInformation.InstallerVersion))
                     {
-                        string major = systemInfo.updateInformation.InstallerVersion.Substring(0, 1);
+                        string major = systemInfo.updateInformation.InstallerVersion.Split('.')[0];
                         int majorInt;
                         if (int.TryParse(major, out majorInt))
                         {

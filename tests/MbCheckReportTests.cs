@@ -1,6 +1,8 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -88,6 +90,29 @@ namespace DrabeRia.Libs.Tests
             Assert.Equal("mw-2", (string)exclusions["malwareExclusion"]["MalwareExclusionList"][1]["Id"]);
             Assert.Equal("Disabled", (string)exclusions["mwacExclusion"]["ProtectionState"]);
             Assert.Equal("10.0.0.15", (string)exclusions["mwacExclusion"]["WebExclusionList"][1]["Address"]);
+        }
+
+        [Fact]
+        public async Task FactoryIsDisposedOnlyAfterEveryCollectingCallEnds()
+        {
+            // The collecting calls trace what they read, and MbCheckFactory.Dispose traces its call.
+            StringWriter trace = new StringWriter();
+            TextWriterTraceListener listener = new TextWriterTraceListener(trace);
+            Trace.Listeners.Add(listener);
+            try
+            {
+                await this.SendReport();
+            }
+            finally
+            {
+                Trace.Listeners.Remove(listener);
+            }
+
+            string[] lines = trace.ToString().Split(new[] { Environment.NewLine }, StringSplitOptions.None);
+            int disposed = Array.IndexOf(lines, "*****Call Dispose ****");
+            Regex collecting = new Regex("^(ConsentPromptBehaviorAdmin|Product list count|Installed FileList Size|Product count|FileCount|compabilityEntrySize|Array Count|EntryCount): ");
+            Assert.True(disposed >= 0);
+            Assert.DoesNotContain(lines.Skip(disposed), l => collecting.IsMatch(l));
         }
 
         [Theory]
