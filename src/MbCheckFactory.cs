@@ -869,6 +869,8 @@ namespace DrabeRia.Libs
 				        	itemList.Add(new WindowsFilteringPlatformItem(WFPItemEntry.Name,WFPItemEntry.Description));
 				        	Marshal.DestroyStructure( itemPtr, typeof( WFP_ITEM ) );
 	        			}
+	        			if ( WFPCategoryEntry.pWfpItemList != IntPtr.Zero )
+	        				Marshal.FreeCoTaskMem( WFPCategoryEntry.pWfpItemList );
 	        			filteringPlatform.Categories.Add(new WindowsFilteringPlatformCategory(WFPCategoryEntry.Name,itemList));
         				Marshal.DestroyStructure( itrPtr, typeof( WFP_CATEGORY ) );
         			}
@@ -1813,6 +1815,9 @@ namespace DrabeRia.Libs
                         Marshal.FreeCoTaskMem(scanItem.ScanSettings);
                         Marshal.DestroyStructure(itrPtr, typeof(SCHEDULED_SCAN));
                     }
+                    if (scannedItems.Scans != IntPtr.Zero)
+                        Marshal.FreeCoTaskMem(scannedItems.Scans);
+                    Marshal.FreeCoTaskMem(scheduler.ScheduledScans);
                 }				
             }
             catch(Exception e)
