@@ -43,7 +43,7 @@ namespace DrabeRia.Libs
         /// </summary>
         protected override void Dispose(bool disposing)
         {
-            base.Dispose(true);
+            base.Dispose(disposing);
         }
 
         #region Download and Installation events
