@@ -8,9 +8,9 @@ namespace DrabeRia.Libs {
             List<ProcessInfo> processInfoList = new List<ProcessInfo>();
 
             try {
-                ManagementObjectSearcher managementObjectSearcher = new ManagementObjectSearcher("SELECT * FROM Win32_Process");
-                ManagementObjectCollection managementObjectCollection = managementObjectSearcher.Get();
-                foreach (ManagementObject managementObject in managementObjectCollection) {
+                using ManagementObjectSearcher managementObjectSearcher = new ManagementObjectSearcher("SELECT * FROM Win32_Process");
+                using ManagementObjectCollection managementObjectCollection = managementObjectSearcher.Get();
+                foreach (ManagementObject managementObject in managementObjectCollection) using (managementObject) {
                     ProcessInfo item = new ProcessInfo();
 
                     item.Caption = GetValue(managementObject, "Caption");

@@ -8,9 +8,9 @@ namespace DrabeRia.Libs {
             List<ServiceInfo> serviceList = new List<ServiceInfo>();
 
             try {
-                ManagementObjectSearcher managementObjectSearcher = new ManagementObjectSearcher("SELECT * FROM Win32_Service");
-                ManagementObjectCollection managementObjectCollection = managementObjectSearcher.Get();
-                foreach (ManagementObject managementObject in managementObjectCollection) {
+                using ManagementObjectSearcher managementObjectSearcher = new ManagementObjectSearcher("SELECT * FROM Win32_Service");
+                using ManagementObjectCollection managementObjectCollection = managementObjectSearcher.Get();
+                foreach (ManagementObject managementObject in managementObjectCollection) using (managementObject) {
                     ServiceInfo service = new ServiceInfo();
                     service.AcceptPause = (bool?)managementObject["AcceptPause"];
                     service.AcceptStop = (bool?)managementObject["AcceptStop"];

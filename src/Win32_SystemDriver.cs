@@ -8,9 +8,9 @@ namespace DrabeRia.Libs {
         public List<DriverInfo> GetManagementInformation() {
             List<DriverInfo> driverInfoList = new List<DriverInfo>();
             try {
-                ManagementObjectSearcher managementObjectSearcher = new ManagementObjectSearcher("SELECT * FROM Win32_SystemDriver");
-                ManagementObjectCollection managementObjectCollection = managementObjectSearcher.Get();
-                foreach (ManagementObject managementObject in managementObjectCollection) {
+                using ManagementObjectSearcher managementObjectSearcher = new ManagementObjectSearcher("SELECT * FROM Win32_SystemDriver");
+                using ManagementObjectCollection managementObjectCollection = managementObjectSearcher.Get();
+                foreach (ManagementObject managementObject in managementObjectCollection) using (managementObject) {
                     DriverInfo driverInfo = new DriverInfo();
                     driverInfo.AcceptPause = (bool?)managementObject["AcceptPause"];
                     driverInfo.AcceptStop = (bool?)managementObject["AcceptStop"];

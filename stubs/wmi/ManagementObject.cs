@@ -3,7 +3,7 @@
 namespace System.Management {
     using System.Collections.Generic;
 
-    public class ManagementObject {
+    public class ManagementObject : IDisposable {
         private readonly Dictionary<string, object> properties;
 
         internal ManagementObject(Dictionary<string, object> properties) {
@@ -16,6 +16,10 @@ namespace System.Management {
                 object value;
                 return this.properties.TryGetValue(propertyName, out value) ? value : null;
             }
+        }
+
+        // The stand-in holds no WMI handle, so there is nothing to release.
+        public void Dispose() {
         }
     }
 }

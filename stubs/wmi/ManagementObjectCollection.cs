@@ -4,7 +4,7 @@ namespace System.Management {
     using System.Collections;
     using System.Collections.Generic;
 
-    public class ManagementObjectCollection : IEnumerable {
+    public class ManagementObjectCollection : IEnumerable, IDisposable {
         private readonly List<ManagementObject> objects;
 
         internal ManagementObjectCollection(List<ManagementObject> objects) {
@@ -13,6 +13,10 @@ namespace System.Management {
 
         public IEnumerator GetEnumerator() {
             return this.objects.GetEnumerator();
+        }
+
+        // The stand-in holds no WMI handle, so there is nothing to release.
+        public void Dispose() {
         }
     }
 }

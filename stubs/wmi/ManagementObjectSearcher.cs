@@ -9,7 +9,7 @@ namespace System.Management {
     using System.IO;
     using System.Text.RegularExpressions;
 
-    public class ManagementObjectSearcher {
+    public class ManagementObjectSearcher : IDisposable {
         private static readonly Regex SelectAll = new Regex(@"^\s*SELECT\s+\*\s+FROM\s+(\w+)\s*$", RegexOptions.IgnoreCase);
 
         private readonly string query;
@@ -80,6 +80,10 @@ namespace System.Management {
                 throw new ManagementException(where + ": '" + value + "' is not a " + type + ".");
             }
             throw new ManagementException(where + ": unknown type '" + type + "'.");
+        }
+
+        // The stand-in holds no WMI handle, so there is nothing to release.
+        public void Dispose() {
         }
     }
 }
