@@ -67,8 +67,8 @@ namespace DrabeRia.Libs
                     }
                 }
 
-                // Collect jason data
-                string jsonString = CollectJasonData();
+                // Collect JSON data
+                string jsonString = CollectJsonData();
 
                 if(string.IsNullOrWhiteSpace(jsonString))
                     return false;
@@ -109,7 +109,7 @@ namespace DrabeRia.Libs
             return false;
         }
 
-        private string CollectJasonData()
+        private string CollectJsonData()
         {
             string jsonString = "";
             try
@@ -209,8 +209,8 @@ namespace DrabeRia.Libs
                     }
 
                     //Serialize to json string after all properties are addded up.
-                    JsonUtility jutity = new JsonUtility(null);
-                    jsonString = jutity.Serialize(systemInfo, Newtonsoft.Json.Formatting.Indented);
+                    JsonUtility jsonUtility = new JsonUtility(null);
+                    jsonString = jsonUtility.Serialize(systemInfo, Newtonsoft.Json.Formatting.Indented);
                 }
             }
             catch (AggregateException aex)
