@@ -26,16 +26,14 @@ namespace DrabeRia.Libs
                 return Task<bool>.Factory.StartNew(() =>
                 {
                     cancelSource.Token.ThrowIfCancellationRequested();
-                    Task<bool> t = SendPayload();
-                    return t.Result;
+                    return SendPayload().Result;
                 }, cancelSource.Token);
             }
             else
             {
                 return Task<bool>.Factory.StartNew(() =>
                 {
-                    Task<bool> t = SendPayload();
-                    return t.Result;
+                    return SendPayload().Result;
                 });
             }
         }
@@ -91,8 +89,7 @@ namespace DrabeRia.Libs
                 }
                 else
                 {
-                    string msg = string.Format("ERROR!! Failed to send mbcheck JSON payload to duckworth server. !!!!!!");
-                    FileLogger.Instance.LogError(msg);
+                    FileLogger.Instance.LogError("ERROR!! Failed to send mbcheck JSON payload to duckworth server. !!!!!!");
                 }
                 return result;
             }
@@ -194,8 +191,7 @@ namespace DrabeRia.Libs
                             if (majorInt > 3)
                             {
                                 systemInfo.machineId = machineIdV3;
-                                string debug = string.Format("Info!! MB_Version is > 3");
-                                FileLogger.Instance.LogInfo(debug);
+                                FileLogger.Instance.LogInfo("Info!! MB_Version is > 3");
                             }
                         }
                     }
@@ -204,8 +200,7 @@ namespace DrabeRia.Libs
                         //  In case version info was empty(We observed that MBCheck does not get version information when MB install exists in D drive(OEM configuration).
                         //  In this case, we send machineIdV3.
                         systemInfo.machineId = machineIdV3;
-                        string debug = string.Format("Warning!! MB_Version was empty");
-                        FileLogger.Instance.LogInfo(debug);
+                        FileLogger.Instance.LogInfo("Warning!! MB_Version was empty");
                     }
 
                     //Serialize to json string after all properties are addded up.
