@@ -23,7 +23,7 @@ namespace DrabeRia.Libs
         private static readonly object downloadSuccessEventKey = new object();
         private static readonly object downloadFailureEventKey = new object();
         private static readonly object networkFailureEventKey = new object();
-        private static readonly object downloadArbortEventKey = new object();
+        private static readonly object downloadAbortEventKey = new object();
         private static readonly object installationFailureEventKey = new object();
         private static readonly object installationSuccessEventKey = new object();
         private static readonly object cleanupCompleteEventKey = new object();
@@ -70,7 +70,7 @@ namespace DrabeRia.Libs
             if (handler != null) handler(e);
             else
             {
-                FileLogger.Instance.LogError(String.Format("OnDownloadProgress is not subscribed."));
+                FileLogger.Instance.LogError("OnDownloadProgress is not subscribed.");
             }
         }
 
@@ -122,12 +122,12 @@ namespace DrabeRia.Libs
 
         public event ProgressEventHandler DownloadAbort
         {
-            add { listEventDelegates.AddHandler(downloadArbortEventKey, value); }
-            remove { listEventDelegates.RemoveHandler(downloadArbortEventKey, value); }
+            add { listEventDelegates.AddHandler(downloadAbortEventKey, value); }
+            remove { listEventDelegates.RemoveHandler(downloadAbortEventKey, value); }
         }
         void OnDownloadAbort(ProgressEventArgs e)
         {
-            ProgressEventHandler handler = (ProgressEventHandler)listEventDelegates[downloadArbortEventKey];
+            ProgressEventHandler handler = (ProgressEventHandler)listEventDelegates[downloadAbortEventKey];
             if (handler != null) handler(e);
             else
             {
@@ -274,12 +274,12 @@ namespace DrabeRia.Libs
                 switch (msg)
                 {
                     case INSTALLATION_MSG.START_DOWNLOAD:
-                        START_DOWNLOAD_PARAMS stj = (START_DOWNLOAD_PARAMS)Marshal.PtrToStructure(callbackParm, typeof(START_DOWNLOAD_PARAMS));
-                        ProgressEventArgs pj = new ProgressEventArgs();
-                        pj.FileName = stj.FileName;
-                        pj.FileSize = stj.FileSize;
-                        pj.Range = stj.Range;
-                        OnDownloadStart(pj);
+                        START_DOWNLOAD_PARAMS startParams = (START_DOWNLOAD_PARAMS)Marshal.PtrToStructure(callbackParm, typeof(START_DOWNLOAD_PARAMS));
+                        ProgressEventArgs progressArgs = new ProgressEventArgs();
+                        progressArgs.FileName = startParams.FileName;
+                        progressArgs.FileSize = startParams.FileSize;
+                        progressArgs.Range = startParams.Range;
+                        OnDownloadStart(progressArgs);
                         break;
 
                     case INSTALLATION_MSG.DOWNLOAD_PROGRESS:
@@ -421,12 +421,9 @@ namespace DrabeRia.Libs
                 // Need to call this to register the callback.
                 RegisterLogCallback();
 
-                Boolean result;
                 String mbl4Version = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString();
                 cleanUpCallback = new CLEANUP_CALLBACK(CleanUpCompleteCallback);
-                result = NativeMbCleanApi.DoCleanupAsyncV3(deleteComponentId, cleanUpCallback, ConfigData.CleanBackup, mbl4Version, isRepairCleanup, _skipMB4Uninstaller);
-
-                return result;
+                return NativeMbCleanApi.DoCleanupAsyncV3(deleteComponentId, cleanUpCallback, ConfigData.CleanBackup, mbl4Version, isRepairCleanup, _skipMB4Uninstaller);
             }
             catch (Exception exception)
             {
