@@ -139,8 +139,8 @@ namespace DrabeRia.Libs
 
         }
 
-        public RESTAPI(IHttpWebRequestFactory httpWebRequeFactory, IWebServiceAsync serviceAsync, string targetURL)
-            : base(httpWebRequeFactory, serviceAsync, targetURL)
+        public RESTAPI(IHttpWebRequestFactory httpWebRequestFactory, IWebServiceAsync serviceAsync, string targetURL)
+            : base(httpWebRequestFactory, serviceAsync, targetURL)
         {
 
         }

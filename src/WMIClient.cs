@@ -3,16 +3,16 @@ namespace DrabeRia.Libs {
     using System.Management;
 
     public class WMIClient {
-        public string GetValue(ManagementObject obj, string propertityName) {
-            if (obj[propertityName] != null)
-                return obj[propertityName].ToString();
+        public string GetValue(ManagementObject obj, string propertyName) {
+            if (obj[propertyName] != null)
+                return obj[propertyName].ToString();
             return "";
         }
 
-        public DateTime? GetDateTimeValue(ManagementObject obj, string propertityName) {
+        public DateTime? GetDateTimeValue(ManagementObject obj, string propertyName) {
 
-            if (obj[propertityName] != null)
-                return ManagementDateTimeConverter.ToDateTime(obj[propertityName].ToString());
+            if (obj[propertyName] != null)
+                return ManagementDateTimeConverter.ToDateTime(obj[propertyName].ToString());
             return null;
         }
     }
