@@ -3,7 +3,6 @@ namespace DrabeRia.Libs {
     using System.Diagnostics;
     using System.IO;
     using System.IO.Compression;
-    using System.Linq;
     using System.Text;
 
     public class GZipUtility : IArchive {
@@ -49,7 +48,7 @@ namespace DrabeRia.Libs {
             {
                 byte[] inputByteArray = Convert.FromBase64String(compressedText);
                 byte[] outputByteArray = DeCompress(inputByteArray);
-                return Encoding.UTF8.GetString(outputByteArray.ToArray());
+                return Encoding.UTF8.GetString(outputByteArray);
             }
             catch (Exception ex)
             {

@@ -48,7 +48,7 @@ namespace DrabeRia.Libs
                     AddressChangedCallback;
                 Notifier += NetworkChangeNotify;
                 disableMsg = false;
-                await Task.Factory.StartNew(() => System.Threading.Thread.Sleep(1000)).ConfigureAwait(false);
+                await Task.Factory.StartNew(() => Thread.Sleep(1000)).ConfigureAwait(false);
                 IsAvailable = GetRemoteAddress();
 
                 int numTries = 0;
@@ -255,7 +255,7 @@ namespace DrabeRia.Libs
                 if (IsAvailable)
                     return true;
                 else
-                    await Task.Factory.StartNew(() => System.Threading.Thread.Sleep(500));
+                    await Task.Factory.StartNew(() => Thread.Sleep(500));
                 retry++;
             }
             return false;

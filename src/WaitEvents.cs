@@ -13,9 +13,7 @@ namespace DrabeRia.Libs {
         }
 
         public EventTypes WaitForEvent(int millisecondsTimeout = Timeout.Infinite) {
-            int iWaitEvent;
-            WaitHandle[] waitHandles = this.waitEvents;
-            iWaitEvent = WaitHandle.WaitAny(waitHandles, millisecondsTimeout);
+            int iWaitEvent = WaitHandle.WaitAny(this.waitEvents, millisecondsTimeout);
             if (WaitHandle.WaitTimeout == iWaitEvent)
                 return EventTypes.TIMEOUT;
             else
