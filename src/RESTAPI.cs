@@ -188,7 +188,7 @@ namespace DrabeRia.Libs
             FileLogger.Instance.LogError($"{operation} {detail}");
         }
 
-        // записывает отказ выбранный код
+        // Notes a rejection by its status code: 429 pauses all reports, 403 those of this ticket id and email
         public static void NoteReportsRejection(int statusCode, string ticketId, string email)
         {
             lock (_reportsGuardLock)
@@ -205,7 +205,7 @@ namespace DrabeRia.Libs
             }
         }
 
-        // возвращает отказа 429 (всё закрыто), 403 (закрыта только эта пара), 0 (можно слать)
+        // Returns 429 (all reports are paused), 403 (only this ticket id and email are) or 0 (reports may be sent)
         public static int ReportsBlockedStatus(string ticketId, string email)
         {
             lock (_reportsGuardLock)
@@ -229,7 +229,7 @@ namespace DrabeRia.Libs
             return (ticketId ?? "").Trim() + "|" + (email ?? "").Trim().ToLowerInvariant();
         }
 
-        // код последнего POST отчета, 
+        // The status code of the last report POST
         public int LastReportsStatusCode { get; private set; }
 
         public async Task<bool> PostMbCheckAsync(string postedData)
@@ -313,9 +313,7 @@ namespace DrabeRia.Libs
 
             //Inherited from older build for possible upcoming retry use.
             var retrier = new RetryHelper<String>();
-            string response = await retrier.TryWithDelayAsync(() => GetRequest($"?id={Uri.EscapeDataString(id ?? "")}&email={Uri.EscapeDataString(email ?? "")}"), 3, 500);
-
-            return response;
+            return await retrier.TryWithDelayAsync(() => GetRequest($"?id={Uri.EscapeDataString(id ?? "")}&email={Uri.EscapeDataString(email ?? "")}"), 3, 500);
         }
         
         public bool PostRequest(string targetURL, string postedData)
@@ -327,8 +325,7 @@ namespace DrabeRia.Libs
                 ContentType = WebRequestClient.JSON_TYPE;
                 PostData = postedData;
 
-                string response = SendRequest("");
-
+                SendRequest("");
             }
             catch (ClientApplicationException exn)
             {
@@ -395,8 +392,7 @@ namespace DrabeRia.Libs
         {
             Method = HttpVerb.GET;
             ContentType = WebRequestClient.JSON_TYPE;
-            string result = await MakeRequestAsync(parameter);
-            return result;
+            return await MakeRequestAsync(parameter);
 
         }
         
