@@ -505,11 +505,11 @@ namespace DrabeRia.Libs
                 bool gotInfo = NativeMbCheckApi.GetDisabledStartUp(ref Entries);
                 if (gotInfo)
                 {
-                    int SentrySize = Marshal.SizeOf(typeof(STARTUP_INFORMATION));
+                    int entrySize = Marshal.SizeOf(typeof(STARTUP_INFORMATION));
                     for (int i = 0; i < Entries.NumOfEntry; ++i)
                     {
                         IntPtr itrPtr = new IntPtr(
-                           Entries.pStartUpEntries.ToInt64() + (SentrySize * i));
+                           Entries.pStartUpEntries.ToInt64() + (entrySize * i));
                         Info =
                           (STARTUP_INFORMATION)Marshal.PtrToStructure(itrPtr, typeof(STARTUP_INFORMATION));
                         StartupInfo startupInfo = new StartupInfo();
@@ -1113,25 +1113,25 @@ namespace DrabeRia.Libs
 			Trace.Assert(windowsOsInfo != null);
 			try 
 			{
-				Windows_OS_INFORMATION careWindowsOs = new Windows_OS_INFORMATION();
+				Windows_OS_INFORMATION windowsOs = new Windows_OS_INFORMATION();
 				bool gotInfo = NativeMbCheckApi.GetLogWindowsOSInformation(
-                    out careWindowsOs);
+                    out windowsOs);
 				if(gotInfo)
 				{
-					windowsOsInfo.BuildNumber = careWindowsOs.BuildNumber;
-					windowsOsInfo.Caption = careWindowsOs.Caption;
-					windowsOsInfo.OsArchitecture = careWindowsOs.OSArchitecture;
-					windowsOsInfo.SerialNumber = careWindowsOs.SerialNumber;
-					windowsOsInfo.ServicePackMajorVersion = careWindowsOs.ServicePackMajorVersion;
-					windowsOsInfo.ServicePackMinorVersion = careWindowsOs.ServicePackMinorVersion;
-					windowsOsInfo.Version = careWindowsOs.Version;
-					windowsOsInfo.LocalDateTime = careWindowsOs.LocalDateTime;
-					windowsOsInfo.LastBootUpTime = careWindowsOs.LastBootUpTime;
-					windowsOsInfo.UpTime = careWindowsOs.UpTime;
-					windowsOsInfo.Manufacturer = careWindowsOs.Manufacturer;
-					windowsOsInfo.Model = careWindowsOs.Model;
-					windowsOsInfo.Hibernation = careWindowsOs.Hibernation;
-					windowsOsInfo.FastStartup = careWindowsOs.FastStartup;
+					windowsOsInfo.BuildNumber = windowsOs.BuildNumber;
+					windowsOsInfo.Caption = windowsOs.Caption;
+					windowsOsInfo.OsArchitecture = windowsOs.OSArchitecture;
+					windowsOsInfo.SerialNumber = windowsOs.SerialNumber;
+					windowsOsInfo.ServicePackMajorVersion = windowsOs.ServicePackMajorVersion;
+					windowsOsInfo.ServicePackMinorVersion = windowsOs.ServicePackMinorVersion;
+					windowsOsInfo.Version = windowsOs.Version;
+					windowsOsInfo.LocalDateTime = windowsOs.LocalDateTime;
+					windowsOsInfo.LastBootUpTime = windowsOs.LastBootUpTime;
+					windowsOsInfo.UpTime = windowsOs.UpTime;
+					windowsOsInfo.Manufacturer = windowsOs.Manufacturer;
+					windowsOsInfo.Model = windowsOs.Model;
+					windowsOsInfo.Hibernation = windowsOs.Hibernation;
+					windowsOsInfo.FastStartup = windowsOs.FastStartup;
 				}
 				windowsOsInfo.IsEmbeddedXP = NativeMbCheckApi.IsEmbeddedXP();
 				windowsOsInfo.IsW10Preview = NativeMbCheckApi.IsWin10PreviewEnabled();
@@ -1279,17 +1279,17 @@ namespace DrabeRia.Libs
         /// </summary>
         public bool QueryKovterStatus()
         {
-            bool bWMIStatus = false;
+            bool bKovterInfected = false;
             try
             {
-                bWMIStatus = NativeMbCheckApi.GetKovterInfection();
+                bKovterInfected = NativeMbCheckApi.GetKovterInfection();
             }
             catch (Exception e)
             {
                 throw new ClientApplicationException(
                 ExceptionInfo.GetExceptionMessage(e));
             }
-            return bWMIStatus;
+            return bKovterInfected;
         }
 		/***************************************************/
         public string GeUserMachineId()
@@ -1331,16 +1331,16 @@ namespace DrabeRia.Libs
                 if (gotInfo)
                 {
                     int fileItemSize = Marshal.SizeOf(typeof(FILE_INFORMATION));
-                    int SentrySize = Marshal.SizeOf(typeof(SECURITY_FILE_LIST));
-                    Trace.WriteLine("Installed FileList Size: " + SentrySize.ToString());
+                    int entrySize = Marshal.SizeOf(typeof(SECURITY_FILE_LIST));
+                    Trace.WriteLine("Installed FileList Size: " + entrySize.ToString());
                     Trace.WriteLine("Product count: " + app.NumOfProduct.ToString());
                     for (int j = 0; j < app.NumOfProduct; ++j )
                     {
                         IntPtr itrPtr = new IntPtr(
-                           app.pProductEntries.ToInt64() + (SentrySize * j));
+                           app.pProductEntries.ToInt64() + (entrySize * j));
                         securityList = ( SECURITY_FILE_LIST ) Marshal.PtrToStructure(itrPtr, typeof(SECURITY_FILE_LIST));
                         int fileItemCount = securityList.FileCount;
-                        IntPtr fileInfoPrt = securityList.pFileInfo;
+                        IntPtr fileInfoPtr = securityList.pFileInfo;
                         Trace.WriteLine("FileCount: " + fileItemCount.ToString());
                         SecurityFileformation service = new SecurityFileformation();
                         service.InstalledFolder = securityList.InstalledFolder;
@@ -1352,21 +1352,21 @@ namespace DrabeRia.Libs
                         service.InstallationDate = securityList.InstallDate;
                         for ( int i = 0; i < fileItemCount; ++i )
                         {
-                            IntPtr fileItemtrPtr = new IntPtr(
-                               fileInfoPrt.ToInt64() + ( fileItemSize * i ) );
-                            fileItem = ( FILE_INFORMATION ) Marshal.PtrToStructure( fileItemtrPtr, typeof( FILE_INFORMATION ) );
+                            IntPtr fileItemPtr = new IntPtr(
+                               fileInfoPtr.ToInt64() + ( fileItemSize * i ) );
+                            fileItem = ( FILE_INFORMATION ) Marshal.PtrToStructure( fileItemPtr, typeof( FILE_INFORMATION ) );
                             FileInformation info = new FileInformation();
                             info.Version = fileItem.Version;
                             info.InstallationDate = fileItem.InstallationDate;
                             info.FileSize = fileItem.FileSize;
                             info.MD5Hash = fileItem.MD5Hash;
-                            Marshal.DestroyStructure( fileItemtrPtr, typeof( FILE_INFORMATION ) );
+                            Marshal.DestroyStructure( fileItemPtr, typeof( FILE_INFORMATION ) );
                             service.FileList.Add( fileItem.FileName, info );
                         }
                         Marshal.DestroyStructure( itrPtr, typeof( SECURITY_FILE_LIST ) );
                         installedFileList.Add( service );
-                        if ( fileInfoPrt != IntPtr.Zero )
-                            Marshal.FreeCoTaskMem( fileInfoPrt );
+                        if ( fileInfoPtr != IntPtr.Zero )
+                            Marshal.FreeCoTaskMem( fileInfoPtr );
                     }
                     if ( app.pProductEntries != IntPtr.Zero )
                         Marshal.FreeCoTaskMem( app.pProductEntries );
@@ -1391,16 +1391,16 @@ namespace DrabeRia.Libs
                 if (gotInfo)
                 {
                     int fileItemSize = Marshal.SizeOf(typeof(FILE_INFORMATION));
-                    int SentrySize = Marshal.SizeOf(typeof(SECURITY_FILE_LIST));
-                    Trace.WriteLine("Installed FileList Size: " + SentrySize.ToString());
+                    int entrySize = Marshal.SizeOf(typeof(SECURITY_FILE_LIST));
+                    Trace.WriteLine("Installed FileList Size: " + entrySize.ToString());
                     Trace.WriteLine("Product count: " + app.NumOfProduct.ToString());
                     for (int j = 0; j < app.NumOfProduct; ++j )
                     {
                         IntPtr itrPtr = new IntPtr(
-                           app.pProductEntries.ToInt64() + (SentrySize * j));
+                           app.pProductEntries.ToInt64() + (entrySize * j));
                         securityList = ( SECURITY_FILE_LIST ) Marshal.PtrToStructure(itrPtr, typeof(SECURITY_FILE_LIST));
                         int fileItemCount = securityList.FileCount;
-                        IntPtr fileInfoPrt = securityList.pFileInfo;
+                        IntPtr fileInfoPtr = securityList.pFileInfo;
                         Trace.WriteLine("FileCount: " + fileItemCount.ToString());
                         SecurityFileformation service = new SecurityFileformation();
                         service.InstalledFolder = securityList.InstalledFolder;
@@ -1408,21 +1408,21 @@ namespace DrabeRia.Libs
                         service.InstallationDate = securityList.InstallDate;
                         for ( int i = 0; i < fileItemCount; ++i )
                         {
-                            IntPtr fileItemtrPtr = new IntPtr(
-                               fileInfoPrt.ToInt64() + ( fileItemSize * i ) );
-                            fileItem = ( FILE_INFORMATION ) Marshal.PtrToStructure( fileItemtrPtr, typeof( FILE_INFORMATION ) );
+                            IntPtr fileItemPtr = new IntPtr(
+                               fileInfoPtr.ToInt64() + ( fileItemSize * i ) );
+                            fileItem = ( FILE_INFORMATION ) Marshal.PtrToStructure( fileItemPtr, typeof( FILE_INFORMATION ) );
                             FileInformation info = new FileInformation();
                             info.Version = fileItem.Version;
                             info.InstallationDate = fileItem.InstallationDate;
                             info.FileSize = fileItem.FileSize;
                             info.MD5Hash = fileItem.MD5Hash;
-                            Marshal.DestroyStructure( fileItemtrPtr, typeof( FILE_INFORMATION ) );
+                            Marshal.DestroyStructure( fileItemPtr, typeof( FILE_INFORMATION ) );
                             service.FileList.Add( fileItem.FileName, info );
                         }
                         Marshal.DestroyStructure( itrPtr, typeof( SECURITY_FILE_LIST ) );
                         installedFileList.Add( service );
-                        if ( fileInfoPrt != IntPtr.Zero )
-                            Marshal.FreeCoTaskMem( fileInfoPrt );
+                        if ( fileInfoPtr != IntPtr.Zero )
+                            Marshal.FreeCoTaskMem( fileInfoPtr );
                     }
                     if ( app.pProductEntries != IntPtr.Zero )
                         Marshal.FreeCoTaskMem( app.pProductEntries );
@@ -1463,16 +1463,16 @@ namespace DrabeRia.Libs
             Trace.Assert( startupList != null );
             try
             {
-                STARTUP_APP_LIST starupEntries = new STARTUP_APP_LIST();
+                STARTUP_APP_LIST startupEntries = new STARTUP_APP_LIST();
                 STARTUP_INFORMATION startupItem = new STARTUP_INFORMATION();
-                bool gotInfo = NativeMbCheckApi.GetStartupList( ref starupEntries );
+                bool gotInfo = NativeMbCheckApi.GetStartupList( ref startupEntries );
                 if ( gotInfo )
                 {
                     int startupSize = Marshal.SizeOf( typeof( STARTUP_INFORMATION ) );
-                    for ( int i = 0; i < starupEntries.NumOfEntry; ++i )
+                    for ( int i = 0; i < startupEntries.NumOfEntry; ++i )
                     {
                         IntPtr itrPtr = new IntPtr(
-                           starupEntries.pStartUpEntries.ToInt64() + ( startupSize * i ) );
+                           startupEntries.pStartUpEntries.ToInt64() + ( startupSize * i ) );
                         startupItem =
                           ( STARTUP_INFORMATION ) Marshal.PtrToStructure( itrPtr, typeof( STARTUP_INFORMATION ) );
                         StartupInfo software = new StartupInfo();
@@ -1486,8 +1486,8 @@ namespace DrabeRia.Libs
                         Marshal.DestroyStructure( itrPtr, typeof( STARTUP_INFORMATION ) );
                         startupList.Add( software );
                     }
-                    if ( starupEntries.pStartUpEntries != IntPtr.Zero )
-                        Marshal.FreeCoTaskMem( starupEntries.pStartUpEntries );
+                    if ( startupEntries.pStartUpEntries != IntPtr.Zero )
+                        Marshal.FreeCoTaskMem( startupEntries.pStartUpEntries );
                 }
             }
             catch ( Exception e )
@@ -1554,14 +1554,14 @@ namespace DrabeRia.Libs
                         clsEntry.Location = entry.Location;
                         for (int i = 0; i < itemCount; ++i)
                         {
-                            IntPtr compabilityItemPrt = new IntPtr(
+                            IntPtr compabilityItemPtr = new IntPtr(
                                itemPtr.ToInt64() + (compabilityItemSize * i));
-                            compabilityItem = (COMPATIBILITY_ITEM)Marshal.PtrToStructure(compabilityItemPrt, typeof(COMPATIBILITY_ITEM));
+                            compabilityItem = (COMPATIBILITY_ITEM)Marshal.PtrToStructure(compabilityItemPtr, typeof(COMPATIBILITY_ITEM));
                             CompabilityItem item = new CompabilityItem();
                             item.Name = compabilityItem.Name;
                             item.Settings = compabilityItem.Settings;
                             clsEntry.EntryList.Add(item);
-                            Marshal.DestroyStructure(compabilityItemPrt, typeof(COMPATIBILITY_ITEM));
+                            Marshal.DestroyStructure(compabilityItemPtr, typeof(COMPATIBILITY_ITEM));
                         }
                         compatibilityFileList.Add(clsEntry);
                         Marshal.DestroyStructure(itrPtr, typeof(COMPATIBILITY_ENTRIES));
@@ -1623,11 +1623,11 @@ namespace DrabeRia.Libs
                             configuredExclusion.mwacExclusion.WebExclusionList.Add(webItem);
                             break;
                             case PROTECTION_TYPE.ANTI_RANSOMWARE:
-                            MalwareExclusionItem ransowareItem = new MalwareExclusionItem();
-                            ransowareItem.Type = exclusionItem.Type;
-                            ransowareItem.Id = exclusionItem.Id;
-                            ransowareItem.Path = exclusionItem.Value;
-                            configuredExclusion.arwExclusion.RansomwareExclusionList.Add(ransowareItem);
+                            MalwareExclusionItem ransomwareItem = new MalwareExclusionItem();
+                            ransomwareItem.Type = exclusionItem.Type;
+                            ransomwareItem.Id = exclusionItem.Id;
+                            ransomwareItem.Path = exclusionItem.Value;
+                            configuredExclusion.arwExclusion.RansomwareExclusionList.Add(ransomwareItem);
                             break;
                             case PROTECTION_TYPE.MALWARE :
                             MalwareExclusionItem malwareItem = new MalwareExclusionItem();
