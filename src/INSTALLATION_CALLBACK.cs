@@ -3,5 +3,5 @@ namespace DrabeRia.Libs {
     using System.Runtime.InteropServices;
 
     [UnmanagedFunctionPointer(CallingConvention.StdCall)]
-    public delegate void INSTALLATION_CALLBACK(INSTALLATION_MSG msg, IntPtr pPararms);
+    public delegate void INSTALLATION_CALLBACK(INSTALLATION_MSG msg, IntPtr pParams);
 }

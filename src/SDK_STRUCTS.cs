@@ -476,7 +476,7 @@ namespace DrabeRia.Libs
     [UnmanagedFunctionPointer(CallingConvention.StdCall)]
     public delegate void VPN_INSTALLATION_CALLBACK(
         INSTALLATION_MSG msg,
-        IntPtr pPararms);
+        IntPtr pParams);
 
     public struct WFP_CATEGORY
     {
